@@ -163,7 +163,7 @@ public class CameraTracker : MonoBehaviour
     private void GameplayEvents_UpgradePurchased(UpgradeManager.UpgradeType type)
     {
         if (type == UpgradeManager.UpgradeType.OFFLINE ||
-            type == UpgradeManager.UpgradeType.STARTING_DISTANCE)
+            type == UpgradeManager.UpgradeType.PLAYERSTART)
         {
             StartCoroutine(UpgradeLerpDelay());
         }

@@ -6,7 +6,6 @@
  * hooks to reuse this flow for other screens.
  */
 using KWCore;
-using KWCore.Ads;
 using KWCore.Utils;
 using KWCore.UI;
 using KWGameplay;

@@ -2,7 +2,6 @@
  * Offline-earnings popup that uses the base earnings behaviour unchanged.
  */
 using KWCore;
-using KWCore.Ads;
 using KWCore.Utils;
 using KWCore.UI;
 using KWGameplay;

@@ -10,7 +10,6 @@ using KWGameplay;
 using System.Collections.Generic;
 using Unity.Collections;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public class SplineManager : MonoSingleton<SplineManager>
 {

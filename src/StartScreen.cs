@@ -6,7 +6,7 @@ using UI;
 using UnityEngine;
 using KWCore.UI;
 
-public class StartScreen : Screen
+public class StartScreen : UI.Screen
 {
 	static private bool s_firstInstance = true;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using KWCore.Utils;
-using KWSDK;
 using TMPro;
 using KWCore.UI;
 

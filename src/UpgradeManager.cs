@@ -16,7 +16,8 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 	{
 		SPEED,
 		RAMP,
-		OFFLINE
+		OFFLINE,
+		PLAYERSTART
 	}
 
 	protected override void Init()

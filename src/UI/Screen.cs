@@ -12,11 +12,11 @@ namespace UI
     public class Screen : MonoBehaviour
     {
         [SerializeField]
-        private ScreenID m_screenID;
+        private GameScreenManager.ScreenID m_screenID;
         [SerializeField]
         protected UIAnimator m_uiAnimator;
 
-        public ScreenID GetScreenID()
+        public GameScreenManager.ScreenID GetScreenID()
         {
             return m_screenID;
         }
