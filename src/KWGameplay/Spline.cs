@@ -50,10 +50,9 @@ namespace KWGameplay
 
         public Vector3 GetVelocity(float t)
         {
-            Vector3 point = GetPointInternal(t);
             int i = GetCurveStart(ref t);
             Vector3 derivative = GetBezierDerivative(m_points[i], m_points[i + 1], m_points[i + 2], m_points[i + 3], t);
-            return transform.TransformPoint(point + derivative) - transform.position;
+            return transform.TransformPoint(derivative) - transform.position;
         }
 
         public float GetLengthApproximately(float t0, float t1, int steps = 10)
