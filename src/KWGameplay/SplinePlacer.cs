@@ -57,7 +57,7 @@ namespace KWGameplay
                                 case DirectionVector.BACKWARD: { dirVector = -transform.forward; break; }
                             }
 
-                            obj.transform.LookAt(transform.localPosition + m_spline.GetVelocity(t), dirVector);
+                            obj.transform.LookAt(obj.transform.position + m_spline.GetVelocity(t), dirVector);
                         }
 
                         t += steps;
