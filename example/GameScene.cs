@@ -196,7 +196,7 @@ public static class GameScene
         shape.tag = "Ramp";
         BoxCollider collider = shape.AddComponent<BoxCollider>();
         collider.size = new Vector3(4f, 1f, 2f);
-        collider.center = new Vector3(0f, 0.5f, 0f);
+        collider.center = new Vector3(0f, 0.5f, 1.5f);
         return ramp;
     }
 
@@ -347,7 +347,8 @@ public static class GameScene
             "m_coinObject", coinObject,
             "m_myAnim", Animated<UIAnimator>(Make("ResultsAnim", results.transform), true, Clip("NewBestPopup", 1f)));
 
-        Earnings<PopUpEarnings>(Popup("Prefabs/Popups/PopupEarnings", "PopupEarnings"));
+        PopUpEarnings offline = Earnings<PopUpEarnings>(Popup("Prefabs/Popups/PopupEarnings", "PopupEarnings"));
+        Host.GetField<Button>(offline, "m_collectButton").gameObject.SetActive(true);
         Popup("Prefabs/Popups/PopUpSettings", "PopUpSettings").AddComponent<PopUpSettings>();
         Popup("Prefabs/Popups/PopupPausedAfterSoftReset", "PopupPausedAfterSoftReset").AddComponent<PausePopUp>();
     }
