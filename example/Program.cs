@@ -124,7 +124,25 @@ public static class Program
                 values[i] = parameters[i].HasDefaultValue ? parameters[i].DefaultValue : (parameterType.IsValueType ? Activator.CreateInstance(parameterType) : null);
             }
         }
+        Button button = instance is Component component ? component.GetComponent<Button>() ?? OwnButton(component.transform) : null;
+        if (button != null && !button.interactable)
+        {
+            return target + ": the button is disabled";
+        }
         method.Invoke(instance, values);
+        return null;
+    }
+
+    private static Button OwnButton(Transform transform)
+    {
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Button button = transform.GetChild(i).GetComponent<Button>();
+            if (button != null)
+            {
+                return button;
+            }
+        }
         return null;
     }
 
@@ -154,6 +172,10 @@ public static class Program
         if (rider != null)
         {
             text.AppendLine("rider: " + rider.GetCharacterState() + " at " + rider.transform.position);
+        }
+        foreach (BoxCollider ramp in Active<BoxCollider>().Where(c => c.CompareTag("Ramp")))
+        {
+            text.AppendLine("ramp: " + Name(ramp.transform.parent) + " scale " + ramp.transform.lossyScale.x.ToString("0.00", CultureInfo.InvariantCulture));
         }
         text.AppendLine("boost lines z: " + string.Join(", ", Active<BoostLine>().Select(b => b.transform.position.z).OrderBy(z => z).Select(z => z.ToString("0.00", CultureInfo.InvariantCulture))));
         text.AppendLine("time scale: " + Time.timeScale.ToString(CultureInfo.InvariantCulture));

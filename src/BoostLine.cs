@@ -58,7 +58,7 @@ public class BoostLine : MonoBehaviour
     public void SetCamera(CameraTracker camera)
     {
         m_camera = camera;
-        m_overshootDistance = m_startOvershootDistance + DradaVia.Utils.MonoSingleton<UpgradeManager>.Instance.GetUpgradeLevel(UpgradeManager.UpgradeType.SPEED) / 2;
+        m_overshootDistance = m_startOvershootDistance + DradaVia.Utils.MonoSingleton<UpgradeManager>.Instance.GetUpgradeLevel(UpgradeManager.UpgradeType.SPEED) / 2f;
     }
 
     private float GetPerfectDistance()
@@ -199,7 +199,7 @@ public class BoostLine : MonoBehaviour
     {
         if (type == UpgradeManager.UpgradeType.SPEED)
         {
-            m_overshootDistance = m_startOvershootDistance + DradaVia.Utils.MonoSingleton<UpgradeManager>.Instance.GetUpgradeLevel(UpgradeManager.UpgradeType.SPEED) / 2;
+            m_overshootDistance = m_startOvershootDistance + DradaVia.Utils.MonoSingleton<UpgradeManager>.Instance.GetUpgradeLevel(UpgradeManager.UpgradeType.SPEED) / 2f;
         }
     }
 }

@@ -42,6 +42,12 @@ public class PreRampGenerationManager : MonoSingleton<PreRampGenerationManager>
         GameplayEvents.UpgradePurchased += GameplayEvents_UpgradePurchased;
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        GameplayEvents.UpgradePurchased -= GameplayEvents_UpgradePurchased;
+    }
+
     private void Start()
     {
         m_currentRampLevel = MonoSingleton<UpgradeManager>.Instance.GetUpgradeLevel(UpgradeManager.UpgradeType.RAMP);
