@@ -24,7 +24,15 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            string output = Execute(line);
+            string output;
+            try
+            {
+                output = Execute(line);
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is InvalidCastException)
+            {
+                output = e.Message + "\n" + USAGE + "\n";
+            }
             if (output == null)
             {
                 break;
@@ -129,7 +137,14 @@ public static class Program
         {
             return target + ": the button is disabled";
         }
-        method.Invoke(instance, values);
+        try
+        {
+            method.Invoke(instance, values);
+        }
+        catch (TargetInvocationException e)
+        {
+            Debug.LogError(e.InnerException);
+        }
         return null;
     }
 

@@ -307,7 +307,17 @@ namespace UnityEngine
             while (m_routines.Count > 0)
             {
                 IEnumerator routine = m_routines.Peek();
-                if (!routine.MoveNext())
+                bool running;
+                try
+                {
+                    running = routine.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e);
+                    break;
+                }
+                if (!running)
                 {
                     m_routines.Pop();
                     continue;
