@@ -79,12 +79,6 @@ namespace UnityEngine
             m_bools[name] = value;
         }
 
-        public bool GetBool(string name)
-        {
-            bool value;
-            return m_bools.TryGetValue(name, out value) && value;
-        }
-
         internal string GetPlayingState(int layer)
         {
             string state;

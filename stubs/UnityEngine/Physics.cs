@@ -53,26 +53,15 @@ namespace UnityEngine
             set { m_IsKinematic = value; }
         }
 
-        public bool useGravity
-        {
-            get { return m_UseGravity; }
-            set { m_UseGravity = value; }
-        }
-
         public RigidbodyConstraints constraints
         {
             get { return m_Constraints; }
             set { m_Constraints = value; }
         }
 
-        public float mass
-        {
-            get { return 1f; }
-        }
-
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            m_velocity += mode == ForceMode.Impulse ? force / mass : force * Time.fixedDeltaTime / mass;
+            m_velocity += mode == ForceMode.Impulse ? force : force * Time.fixedDeltaTime;
         }
 
         internal void Integrate(float dt)

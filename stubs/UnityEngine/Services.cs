@@ -19,11 +19,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; }
         internal static int s_frameCount;
 
-        public static int frameCount
-        {
-            get { return s_frameCount; }
-        }
-
         internal static void Reset()
         {
             deltaTime = 0f;
@@ -196,11 +191,6 @@ namespace UnityEngine
             s_values[key] = value;
         }
 
-        public static bool HasKey(string key)
-        {
-            return s_values.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
             s_values.Remove(key);
@@ -298,7 +288,7 @@ namespace UnityEngine
                 case Coroutine other:
                     return other.m_finished || other.m_stopped;
                 default:
-                    return Time.frameCount > m_yieldFrame;
+                    return Time.s_frameCount > m_yieldFrame;
             }
         }
 
@@ -329,7 +319,7 @@ namespace UnityEngine
                     continue;
                 }
                 m_waitingFor = current;
-                m_yieldFrame = Time.frameCount;
+                m_yieldFrame = Time.s_frameCount;
                 if (current is WaitForSeconds wait)
                 {
                     m_resumeAt = Time.time + wait.m_seconds;
@@ -355,10 +345,6 @@ namespace UnityEngine.SceneManagement
 
     public class AsyncOperation
     {
-        public bool isDone
-        {
-            get { return true; }
-        }
     }
 
     public static class SceneManager
