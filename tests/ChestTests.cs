@@ -17,9 +17,9 @@ public class ChestTests
     [Fact]
     public void TheSecondRunDropsAndOpensAChestThatUnlocksATrick()
     {
-        RunTests.PlayRun();
-        RunTests.Run("press PopUpResults.OnCollectPressed");
-        RunTests.PlayRun();
+        Play.PlayRun();
+        Play.Run("press PopUpResults.OnCollectPressed");
+        Play.PlayRun();
         string screen = Program.Execute("show");
 
         Assert.Contains("popups: PopupResults\n", screen);
@@ -33,7 +33,7 @@ public class ChestTests
         Assert.Equal(new[] { "bmx_trick_02_icon" }, Names<SpriteRenderer>(Object.FindObjectOfType<PopUpResults>()));
         Assert.Equal("bmx_trick_01_bmx_trick_02_", PlayerPrefs.GetString("unlocked_tricks"));
 
-        RunTests.Run("press PopUpResults.OnCollectPressed", "press GameplayEvents.SendLeftRamp", "press GameplayEvents.SendLeftRamp");
+        Play.Run("press PopUpResults.OnCollectPressed", "press GameplayEvents.SendLeftRamp", "press GameplayEvents.SendLeftRamp");
         string[] rings = Object.FindObjectsOfType<TrickRing>().SelectMany(r => Names<SpriteRenderer>(r)).OrderBy(n => n).ToArray();
         Assert.Equal(new[] { "bmx_trick_01_icon", "bmx_trick_02_icon" }, rings);
     }
@@ -48,11 +48,11 @@ public class ChestTests
     {
         for (int i = 0; i < restarts; i++)
         {
-            RunTests.Run("press GameplayEvents.SendRestartGameEvent");
+            Play.Run("press GameplayEvents.SendRestartGameEvent");
         }
         if (unlocked != null)
         {
-            RunTests.Run("press TrickManager.UnlockTrick " + unlocked);
+            Play.Run("press TrickManager.UnlockTrick " + unlocked);
         }
 
         ChestManager.Instance.TrySpawnChest(new Vector3(0f, 0f, landingZ));
@@ -67,7 +67,7 @@ public class ChestTests
         var results = new Chest.ChestType[3];
         for (int i = 0; i < results.Length; i++)
         {
-            RunTests.Run("press GameplayEvents.SendRestartGameEvent");
+            Play.Run("press GameplayEvents.SendRestartGameEvent");
             ChestManager.Instance.TrySpawnChest(new Vector3(0f, 0f, 300f));
             results[i] = ChestManager.Instance.GetCurrentChestType();
         }

@@ -16,40 +16,40 @@ public class PopupTests
     [Fact]
     public void OfflineEarningsShowAfterTimeAwayAndCollectIntoTheBank()
     {
-        RunTests.Run("pause");
+        Play.Run("pause");
         Assert.InRange(PlayerPrefs.GetFloat(STAMP), TimeUtils.GetEpochTimeMills() - 2 * MINUTE, TimeUtils.GetEpochTimeMills() + 2 * MINUTE);
         PlayerPrefs.SetFloat(STAMP, PlayerPrefs.GetFloat(STAMP) - 200 * MINUTE);
-        RunTests.Run("resume");
+        Play.Run("resume");
         string popup = Program.Execute("show");
         Assert.Contains("text PopupEarnings/Description: Offline Earnings", popup);
         Assert.Contains("text PopupEarnings/Amount: $360", popup);
         Assert.Contains("time scale: 0", popup);
 
-        RunTests.Run("press PopUpEarnings.OnCollectPressed");
+        Play.Run("press PopUpEarnings.OnCollectPressed");
         string screen = Program.Execute("show");
         Assert.Contains("text StartScreen/Bank: 1360", screen);
         Assert.Contains("time scale: 1", screen);
-        Assert.False(RunTests.Showing<PopUpEarnings>());
+        Assert.False(Play.Showing<PopUpEarnings>());
     }
 
     [Fact]
     public void SettingsOpenFromTheStartScreenAndClose()
     {
-        RunTests.Run("press StartScreen.OnSettingsPressed");
+        Play.Run("press StartScreen.OnSettingsPressed");
         Assert.Contains("popups: PopUpSettings", Program.Execute("show"));
-        RunTests.Run("press PopUpSettings.Close");
-        Assert.False(RunTests.Showing<PopUpSettings>());
+        Play.Run("press PopUpSettings.Close");
+        Assert.False(Play.Showing<PopUpSettings>());
     }
 
     [Fact]
     public void PausePopupFreezesTimeUntilClosed()
     {
         PopUpBase.ShowPopup<PausePopUp>(PausePopUp.PREFAB_NAME);
-        RunTests.Run("wait 0.1");
+        Play.Run("wait 0.1");
         Assert.Contains("time scale: 0", Program.Execute("show"));
-        RunTests.Run("press PausePopUp.OnClosePressed");
+        Play.Run("press PausePopUp.OnClosePressed");
         Assert.Contains("time scale: 1", Program.Execute("show"));
-        Assert.False(RunTests.Showing<PausePopUp>());
+        Assert.False(Play.Showing<PausePopUp>());
     }
 
     // Banked minutes plus minutes since the saved stamp, over the 5-minute minimum, capped at
@@ -67,14 +67,14 @@ public class PopupTests
             PlayerPrefs.SetFloat(STAMP, TimeUtils.GetEpochTimeMills() - awayMinutes * MINUTE);
         }
         PlayerPrefs.SetInt("OFFLINE", offlineLevel);
-        RunTests.Run("resume");
+        Play.Run("resume");
         if (amount == null)
         {
-            Assert.False(RunTests.Showing<PopUpEarnings>());
+            Assert.False(Play.Showing<PopUpEarnings>());
             return;
         }
         Assert.Contains("text PopupEarnings/Amount: " + amount, Program.Execute("show"));
-        RunTests.Run("press PopUpEarnings.OnCollectPressed");
+        Play.Run("press PopUpEarnings.OnCollectPressed");
     }
 
     [Fact]
@@ -82,9 +82,9 @@ public class PopupTests
     {
         PopUpBase.ShowPopup<PausePopUp>(PausePopUp.PREFAB_NAME);
         PlayerPrefs.SetFloat("time_bank", 60 * MINUTE);
-        RunTests.Run("resume", "press PausePopUp.OnClosePressed");
+        Play.Run("resume", "press PausePopUp.OnClosePressed");
         Assert.Contains("time scale: 0", Program.Execute("show"));
-        RunTests.Run("press PopUpEarnings.OnCollectPressed");
+        Play.Run("press PopUpEarnings.OnCollectPressed");
         Assert.Contains("time scale: 1", Program.Execute("show"));
     }
 }

@@ -2,14 +2,10 @@ using System.Linq;
 using KWCore.UI;
 using UnityEngine;
 using Xunit;
+using static Play;
 
-public class RunTests
+public static class Play
 {
-    public RunTests()
-    {
-        Program.Launch(null);
-    }
-
     public static PlayerCharacter Rider
     {
         get { return Object.FindObjectOfType<PlayerCharacter>(); }
@@ -83,6 +79,14 @@ public class RunTests
         float z = Rider.transform.position.z;
         Host.RunSeconds(0.2f);
         return (Rider.transform.position.z - z) / 0.2f;
+    }
+}
+
+public class RunTests
+{
+    public RunTests()
+    {
+        Program.Launch(null);
     }
 
     [Fact]

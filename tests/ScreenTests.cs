@@ -10,14 +10,14 @@ public class ScreenTests
 
     private static string Screens(params string[] commands)
     {
-        RunTests.Run(commands);
+        Play.Run(commands);
         return Program.Execute("show").Split('\n')[0].TrimEnd();
     }
 
     [Fact]
     public void GameOverAfterARunShowsItsDistanceAndResetGameRestarts()
     {
-        RunTests.PlayRun();
+        Play.PlayRun();
         string screen = Program.Execute("press GameScreenManager.PushScreen GAME_OVER_SCREEN") + Program.Execute("show");
         int distance = DistanceManager.Instance.GetDistanceMarker().GetDistance();
 
@@ -27,7 +27,7 @@ public class ScreenTests
 
         Assert.Equal("screen: StartScreen", Screens("press GameOverScreen.ResetGame"));
         Assert.True(DistanceManager.Instance.GetDistanceMarker() == null);
-        Assert.Equal(PlayerCharacter.State.IDLE, RunTests.Rider.GetCharacterState());
+        Assert.Equal(PlayerCharacter.State.IDLE, Play.Rider.GetCharacterState());
     }
 
     [Fact]

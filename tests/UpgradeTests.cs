@@ -30,12 +30,12 @@ public class UpgradeTests
     public void BuyingFromTheStartScreenPaysRefreshesAndShowsInTheNextRun()
     {
         MonoSingleton<SimpleBank>.Instance.OverrideMoney(33500);
-        RunTests.Run("press UpgradeUICellSpeed.OnPress");
+        Play.Run("press UpgradeUICellSpeed.OnPress");
         for (int i = 0; i < 5; i++)
         {
-            RunTests.Run("press UpgradeUICellRamp.OnPress");
+            Play.Run("press UpgradeUICellRamp.OnPress");
         }
-        RunTests.Run("press UpgradeUICell.OnPress", "wait 1");
+        Play.Run("press UpgradeUICell.OnPress", "wait 1");
 
         string screen = Program.Execute("show");
         Assert.Contains("text StartScreen/Bank: 1500", screen);
@@ -53,17 +53,17 @@ public class UpgradeTests
         Assert.Equal(336f, SplineEndZ(), 2);
         Assert.All(Object.FindObjectsOfType<BoostLine>(), b => Assert.Equal(10.5f, Host.GetField<float>(b, "m_overshootDistance")));
 
-        RunTests.StartRun();
-        float z = RunTests.Rider.transform.position.z;
-        RunTests.Run("wait 0.5");
-        Assert.Equal(16.15f, (RunTests.Rider.transform.position.z - z) / 0.5f, 1);
-        foreach (float line in RunTests.Lines())
+        Play.StartRun();
+        float z = Play.Rider.transform.position.z;
+        Play.Run("wait 0.5");
+        Assert.Equal(16.15f, (Play.Rider.transform.position.z - z) / 0.5f, 1);
+        foreach (float line in Play.Lines())
         {
-            RunTests.TapAt(line);
+            Play.TapAt(line);
         }
-        RunTests.Land();
-        RunTests.Run("press PopUpResults.OnCollectPressed");
-        Assert.Equal(-161.5f, RunTests.Rider.transform.position.z, 2);
+        Play.Land();
+        Play.Run("press PopUpResults.OnCollectPressed");
+        Assert.Equal(-161.5f, Play.Rider.transform.position.z, 2);
     }
 
     [Theory]
@@ -91,7 +91,7 @@ public class UpgradeTests
         PlayerPrefs.SetInt("SPEED", 49);
         PlayerPrefs.SetInt("RAMP", 44);
         MonoSingleton<SimpleBank>.Instance.OverrideMoney(1000000);
-        RunTests.Run("press UpgradeUICell.OnPress");
+        Play.Run("press UpgradeUICell.OnPress");
 
         string screen = Program.Execute("show");
         Assert.Contains("text SpeedCell/Level: Upgrades.Max", screen);
