@@ -74,7 +74,7 @@ namespace UnityEngine
             }
             else
             {
-                Host.StopCoroutinesIn(this);
+                Host.StopInactiveCoroutines();
             }
         }
 
