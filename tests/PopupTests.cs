@@ -1,3 +1,4 @@
+using System.IO;
 using KWCore.UI;
 using KWCore.Utils;
 using UnityEngine;
@@ -14,12 +15,15 @@ public class PopupTests
     }
 
     [Fact]
-    public void OfflineEarningsShowAfterTimeAwayAndCollectIntoTheBank()
+    public void OfflineEarningsShowOnLaunchAfterTimeAwayAndCollectIntoTheBank()
     {
+        string file = Path.GetTempFileName();
+        Program.Launch(file);
         Play.Run("pause");
         Assert.InRange(PlayerPrefs.GetFloat(STAMP), TimeUtils.GetEpochTimeMills() - 2 * MINUTE, TimeUtils.GetEpochTimeMills() + 2 * MINUTE);
         PlayerPrefs.SetFloat(STAMP, PlayerPrefs.GetFloat(STAMP) - 200 * MINUTE);
-        Play.Run("resume");
+        PlayerPrefs.Save();
+        Program.Launch(file);
         string popup = Program.Execute("show");
         Assert.Contains("text PopupEarnings/Description: Offline Earnings", popup);
         Assert.Contains("text PopupEarnings/Amount: $360", popup);
@@ -30,6 +34,7 @@ public class PopupTests
         Assert.Contains("text StartScreen/Bank: 1360", screen);
         Assert.Contains("time scale: 1", screen);
         Assert.False(Play.Showing<PopUpEarnings>());
+        File.Delete(file);
     }
 
     [Fact]

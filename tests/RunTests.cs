@@ -104,6 +104,7 @@ public class RunTests
         Assert.Contains("button RampCell/Button: disabled", screen);
         Assert.Contains("text SpeedCell/FirstUpgradeHint", screen);
         Assert.DoesNotContain("text RampCell/FirstUpgradeHint", screen);
+        Assert.DoesNotContain("PopupEarnings", screen);
     }
 
     [Fact]
