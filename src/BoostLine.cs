@@ -155,7 +155,7 @@ public class BoostLine : MonoBehaviour
                 
                 // The curve is sampled from 1 down toward 0 as the rider runs on, and
                 // m_maxSlowdown is the lowest time scale allowed.
-                Time.timeScale = Mathf.Max(m_maxSlowdown, (m_slowdownCurve.Evaluate(distanceLeft / m_overshootDistance) * Time.deltaTime));
+                Time.timeScale = Mathf.Max(m_maxSlowdown, m_slowdownCurve.Evaluate(distanceLeft / m_overshootDistance));
 
                 //start the camera zoom
                 m_camera.ZoomIn();
