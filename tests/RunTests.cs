@@ -114,6 +114,7 @@ public class RunTests
         Run("press StartScreen.StartGame");
         Assert.Contains("screen: GameScreen", Program.Execute("show"));
         Assert.Equal(PlayerCharacter.State.TURN, Rider.GetCharacterState());
+        Assert.True(FtueOverlay().activeSelf);
 
         Until(() => Showing<FTUE>());
         Assert.DoesNotContain("ContinueText", Program.Execute("show"));
@@ -142,6 +143,12 @@ public class RunTests
         }
         Until(() => (shown |= Showing<FTUE>()) || Showing<PopUpResults>());
         Assert.False(shown);
+        Assert.False(FtueOverlay().activeSelf);
+    }
+
+    private static GameObject FtueOverlay()
+    {
+        return Host.GetField<GameObject>(Object.FindObjectOfType<GameScreen>(), "m_ftue");
     }
 
     [Fact]
@@ -182,7 +189,8 @@ public class RunTests
     {
         StartRun();
         Until(() => Time.timeScale < 1f);
-        Assert.Equal(0.2f, Time.timeScale, 3);
+        Assert.True(Time.timeScale > 0.8f);
+        Until(() => Time.timeScale == 0.2f);
         Until(() => Rider.GetCharacterState() == PlayerCharacter.State.DEATH);
         Assert.NotNull(Object.FindObjectOfType<PlayerRagdoll>());
         Land();
