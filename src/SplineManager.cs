@@ -313,8 +313,8 @@ public class SplineManager : MonoSingleton<SplineManager>
 
     private void GameplayEvents_UpgradePurchased(UpgradeManager.UpgradeType type)
     {
-        //if upgrade is in ramp or player start, then update it
-        if (type == UpgradeManager.UpgradeType.RAMP || type == UpgradeManager.UpgradeType.PLAYERSTART)
+        //if upgrade is in ramp, speed or player start, then update it
+        if (type == UpgradeManager.UpgradeType.RAMP || type == UpgradeManager.UpgradeType.SPEED || type == UpgradeManager.UpgradeType.PLAYERSTART)
         {
             SetSplineLength();
         }

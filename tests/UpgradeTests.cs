@@ -31,6 +31,7 @@ public class UpgradeTests
     {
         MonoSingleton<SimpleBank>.Instance.OverrideMoney(33500);
         Play.Run("press UpgradeUICellSpeed.OnPress");
+        Assert.Equal(306f, SplineEndZ(), 1);
         for (int i = 0; i < 5; i++)
         {
             Play.Run("press UpgradeUICellRamp.OnPress");
