@@ -76,7 +76,10 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 		string upgradeName = type.ToString();
 
 
-		MonoSingleton<SimpleBank>.Instance.Purchase(GetCostForNextUpgrade(type));
+		if (!free)
+		{
+			MonoSingleton<SimpleBank>.Instance.Purchase(GetCostForNextUpgrade(type));
+		}
 		currentLevel = PlayerPrefs.GetInt(upgradeName);
 		currentLevel++;
 		PlayerPrefs.SetInt(upgradeName, currentLevel);

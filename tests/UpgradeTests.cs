@@ -87,6 +87,14 @@ public class UpgradeTests
     }
 
     [Fact]
+    public void AFreeUpgradeRaisesTheLevelWithoutCharging()
+    {
+        Upgrades.HandlePurchaseUpgrade(UpgradeManager.UpgradeType.SPEED, true);
+        Assert.Equal(1, Upgrades.GetUpgradeLevel(UpgradeManager.UpgradeType.SPEED));
+        Assert.Equal(1000, MonoSingleton<SimpleBank>.Instance.Money);
+    }
+
+    [Fact]
     public void APurchaseRefreshesEveryCellAndCellsAtTheirCapLock()
     {
         PlayerPrefs.SetInt("SPEED", 49);
