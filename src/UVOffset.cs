@@ -20,7 +20,7 @@ public class UVOffset : MonoBehaviour
     {
         // Because the offset comes from Time.time, it tracks elapsed time whatever the frame rate.
         float offset = Time.time * scrollSpeed;
-        renderer.material.SetTextureOffset("_MainTex", scrollY ? new Vector2(offset, 0) : new Vector2(0, offset));
+        renderer.material.SetTextureOffset("_MainTex", scrollY ? new Vector2(0, offset) : new Vector2(offset, 0));
 
     }
 }

@@ -356,8 +356,8 @@ public class PartsTests
         Host.RunSeconds(2f);
 
         Vector2 offset = renderer.material.GetTextureOffset("_MainTex");
-        Assert.Equal(1f, offset.x, 3);
-        Assert.Equal(0f, offset.y);
+        Assert.Equal(0f, offset.x);
+        Assert.Equal(1f, offset.y, 3);
     }
 
     [Fact]
