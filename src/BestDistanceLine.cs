@@ -124,7 +124,7 @@ public class BestDistanceLine : MonoBehaviour
             // Example: with the player at z 30 and the line at z 100 the distance is 70, inside
             // the 80 show range, so the fade-in starts.
             var distanceFromPlayer = Mathf.Abs(m_target.position.z - transform.position.z);
-            if(distanceFromPlayer < Z_DISTANCE_TO_SHOW)
+            if(distanceFromPlayer < Z_DISTANCE_TO_SHOW && m_fadeIn)
             {
                 FadeIn();
                 m_fadeIn = true;
@@ -137,6 +137,7 @@ public class BestDistanceLine : MonoBehaviour
                 if (m_target.position.z > transform.position.z + Z_DISTANCE_TO_FADE)
                 {
                     FadeOut();
+                    m_fadeIn = false;
                 }
             }
         }

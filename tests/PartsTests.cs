@@ -429,13 +429,14 @@ public class PartsTests
         Transform riderTransform = rider.transform;
         var sprite = new GameObject("sprite").AddComponent<SpriteRenderer>();
         var label = new GameObject("label").AddComponent<Text>();
+        var vfx = new GameObject("vfx");
         Host.BuildScene(() =>
         {
             var line = new GameObject("line").AddComponent<BestDistanceLine>();
             line.transform.position = new Vector3(0f, 0f, 100f);
             Host.SetField(line, "m_visuals", new List<SpriteRenderer> { sprite });
             Host.SetField(line, "m_texts", new List<Text> { label });
-            Host.SetField(line, "m_vfx", new GameObject("vfx"));
+            Host.SetField(line, "m_vfx", vfx);
         });
         // The line has found the rider; the rider's own restart handler needs the whole game.
         Object.Destroy(rider);
@@ -446,21 +447,20 @@ public class PartsTests
         Host.RunSeconds(2f);
         Assert.Equal(1f, sprite.color.a);
         Assert.Equal(1f, label.color.a);
-        riderTransform.position = new Vector3(0f, 0f, 110f);
-        Host.RunSeconds(2f);
-        // Still within 80 of the line, Update restarts FadeIn before each FadeOut, so the alpha
-        // flickers up to about 0.02 every 0.75 s instead of resting at 0.
-        Assert.InRange(sprite.color.a, 0f, 0.05f);
-        Assert.InRange(label.color.a, 0f, 0.05f);
-
-        riderTransform.position = new Vector3(0f, 0f, 30f);
-        Host.RunSeconds(2f);
-        Assert.Equal(1f, sprite.color.a);
         riderTransform.position = Vector3.zero;
         GameplayEvents.SendRestartGameEvent();
         Host.Frame();
         Assert.Equal(0f, sprite.color.a);
         Assert.Equal(0f, label.color.a);
+
+        riderTransform.position = new Vector3(0f, 0f, 30f);
+        Host.RunSeconds(2f);
+        Assert.Equal(1f, sprite.color.a);
+        riderTransform.position = new Vector3(0f, 0f, 110f);
+        Host.RunSeconds(2f);
+        Assert.Equal(0f, sprite.color.a);
+        Assert.Equal(0f, label.color.a);
+        Assert.False(vfx.activeSelf);
     }
 
     [Fact]

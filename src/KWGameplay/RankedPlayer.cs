@@ -61,6 +61,7 @@ namespace KWGameplay
 		public void Reset()
 		{
 			m_points = 0;
+			Ranking.ScoreChanged();
 		}
 	}
 
