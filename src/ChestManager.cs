@@ -159,7 +159,7 @@ public class ChestManager : MonoSingleton<ChestManager>
         int score = distanceMarker.GetDistance();
         score += m_chestCoinReward;
 
-        PopUpResults popup = PopUpBase.ShowPopup<PopUpResults>("Prefabs/Popups/PopupResults");
+        PopUpResults popup = PopUpBase.ShowPopup<PopUpResults>(PopUpResults.PREFAB_NAME);
         popup.Configure(score);
         popup.DisplayCollectButton();
         popup.ShowBestDistance(distanceMarker.GetDistance());

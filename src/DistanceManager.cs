@@ -77,7 +77,7 @@ public class DistanceManager : MonoSingleton<DistanceManager>
     public float GetBestDistance()
     {
         float bestDistance = 0f;
-        bestDistance = PlayerPrefs.GetFloat("best_distance", 0f);
+        bestDistance = PlayerPrefs.GetFloat(BucketGameplay.BEST_DISTANCE, 0f);
 
         return bestDistance;
     }
@@ -117,7 +117,7 @@ public class DistanceManager : MonoSingleton<DistanceManager>
 
         if (newBest)
         {
-            PlayerPrefs.SetFloat("best_distance", distance);
+            PlayerPrefs.SetFloat(BucketGameplay.BEST_DISTANCE, distance);
 
         }
         return newBest;

@@ -39,7 +39,7 @@ public class GameScreen : UI.Screen
     {
         m_trickCoinStack = 0;
         m_playerCharacter = FindObjectOfType<PlayerCharacter>();
-        int playerTutorialComplete = PlayerPrefs.GetInt("COMPLETED_FTUE", 0);
+        int playerTutorialComplete = PlayerPrefs.GetInt(BucketFTUE.COMPLETED_FTUE, 0);
         // The overlay turns on until COMPLETED_FTUE is saved as 1; a missing key reads as 0
         // and turns it on.
         if (m_ftue && playerTutorialComplete == 0)

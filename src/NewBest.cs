@@ -29,7 +29,7 @@ public class NewBest : MonoBehaviour
     private void HandleNewHighscore()
     {
         // With no default given, a missing key reads as 0, so the banner stays off.
-        int playerTutorialComplete = PlayerPrefs.GetInt("COMPLETED_FTUE");
+        int playerTutorialComplete = PlayerPrefs.GetInt(BucketFTUE.COMPLETED_FTUE);
         if (playerTutorialComplete == 1 && gameObject.activeInHierarchy)
         {
             m_anim.PlayAnimation(ANIM_NEWBESTIN, HandleAnimFinished);

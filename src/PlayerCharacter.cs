@@ -323,14 +323,14 @@ public class PlayerCharacter : MonoBehaviour
 
         m_animator.speed = 1.0f;
 
-        if (PlayerPrefs.GetInt("COMPLETED_FTUE") == 1)
+        if (PlayerPrefs.GetInt(BucketFTUE.COMPLETED_FTUE) == 1)
         {
             m_state = State.FREE_FALL;
         }
         else
         {
             Time.timeScale = 0;
-            PopUpBase.ShowPopup<FTUE>($"Prefabs/PopUps/FTUE", FtueBoostClosed).Initialise(FTUE.FtueType.BOOST);
+            PopUpBase.ShowPopup<FTUE>(FTUE.PREFAB_NAME, FtueBoostClosed).Initialise(FTUE.FtueType.BOOST);
             m_state = State.AIR_FTUE;
         }
 
@@ -344,7 +344,7 @@ public class PlayerCharacter : MonoBehaviour
     {
         yield return new WaitForSeconds(GAME_OVER_TIME);
 
-        PopUpResults results = PopUpBase.ShowPopup<PopUpResults>($"Prefabs/Popups/PopupResults");
+        PopUpResults results = PopUpBase.ShowPopup<PopUpResults>(PopUpResults.PREFAB_NAME);
         DistanceMarker distanceMarker = MonoSingleton<DistanceManager>.Instance.GetDistanceMarker();
 
         int amountToGive = distanceMarker.GetDistance();
@@ -406,7 +406,7 @@ public class PlayerCharacter : MonoBehaviour
 
         m_state = State.FREE_FALL;
         
-        PlayerPrefs.SetInt("COMPLETED_FTUE", 1);
+        PlayerPrefs.SetInt(BucketFTUE.COMPLETED_FTUE, 1);
     }
 
     private float GetBoostSpeed(int boostLine)
@@ -519,14 +519,14 @@ public class PlayerCharacter : MonoBehaviour
                     }                   
                     break;
                 case State.READY:
-                    if (PlayerPrefs.GetInt("COMPLETED_FTUE") == 1)
+                    if (PlayerPrefs.GetInt(BucketFTUE.COMPLETED_FTUE) == 1)
                     {
                         StartCoroutine(StartCycling());
                         m_state = State.WAIT;
                     }
                     else
                     {
-                        PopUpBase.ShowPopup<FTUE>($"Prefabs/PopUps/FTUE", FtueRunClosed).Initialise(FTUE.FtueType.RUN);
+                        PopUpBase.ShowPopup<FTUE>(FTUE.PREFAB_NAME, FtueRunClosed).Initialise(FTUE.FtueType.RUN);
                         m_state = State.MOVE_FTUE;
                     }
 

@@ -89,15 +89,15 @@ public class TrickManager : MonoSingleton<TrickManager>
 
 	public bool HasUnlockedTrick(string clientID)
 	{
-		string tricks = PlayerPrefs.GetString("unlocked_tricks", string.Empty);
+		string tricks = PlayerPrefs.GetString(BucketGameplay.UNLOCKED_TRICKS, string.Empty);
 		return tricks.Contains(clientID);
 	}
 
 	public void UnlockTrick(string clientID)
 	{
-		string tricks = PlayerPrefs.GetString("unlocked_tricks", string.Empty);
+		string tricks = PlayerPrefs.GetString(BucketGameplay.UNLOCKED_TRICKS, string.Empty);
 		tricks += clientID + "_";
-		PlayerPrefs.SetString("unlocked_tricks", tricks);
+		PlayerPrefs.SetString(BucketGameplay.UNLOCKED_TRICKS, tricks);
 	}
 
 

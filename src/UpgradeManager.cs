@@ -214,7 +214,7 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 				float timeMins = timeBank / 60000;
 				if(timeMins > 0)
 				{
-					PopUpEarnings popup = PopUpBase.ShowPopup<PopUpEarnings>("Prefabs/Popups/PopupEarnings");
+					PopUpEarnings popup = PopUpBase.ShowPopup<PopUpEarnings>(PopUpEarnings.PREFAB_NAME);
 
 					int earnings = MonoSingleton<UpgradeManager>.Instance.GetOfflineEarningsToGive(Mathf.RoundToInt(timeMins));
 					popup.Configure(earnings);
@@ -225,13 +225,13 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 
 	public void ResetTimeBank()
 	{
-		PlayerPrefs.SetFloat("time_bank", 0);
+		PlayerPrefs.SetFloat(BucketUpgrades.TIME_BANK, 0);
 		PlayerPrefs.DeleteKey("stats_session_finished_time_stamp");
 	}
 
 	public float GetTimeBank()
 	{
-		float timebank = PlayerPrefs.GetFloat("time_bank", 0);
+		float timebank = PlayerPrefs.GetFloat(BucketUpgrades.TIME_BANK, 0);
 		return timebank;
 	}
 
@@ -248,8 +248,8 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 		float timeDiff = currentTime - oldTimeStamp;
 		if(timeDiff > 0)
 		{
-			float currentTimeBank = PlayerPrefs.GetFloat("time_bank", 0);
-			PlayerPrefs.SetFloat("time_bank", currentTimeBank + timeDiff);
+			float currentTimeBank = PlayerPrefs.GetFloat(BucketUpgrades.TIME_BANK, 0);
+			PlayerPrefs.SetFloat(BucketUpgrades.TIME_BANK, currentTimeBank + timeDiff);
 		}
 	}
 
