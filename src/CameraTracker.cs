@@ -155,7 +155,7 @@ public class CameraTracker : MonoBehaviour
         m_offset = m_airOffset;
     }
 
-    public void PlayedDied(Transform newTarget)
+    public void PlayerDied(Transform newTarget)
     {
         m_target = newTarget;
     }

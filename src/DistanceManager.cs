@@ -109,11 +109,11 @@ public class DistanceManager : MonoSingleton<DistanceManager>
 
         distance       = Round(distance, NUMBER_OF_DECIMAL_PLACES);
 
-        float a_oldBestDistance = GetBestDistance();
+        float oldBestDistance = GetBestDistance();
 
         // Only a strictly greater rounded value is saved, so tying the record returns false; the
         // world marker moves only on the next game start.
-        newBest = distance > a_oldBestDistance;
+        newBest = distance > oldBestDistance;
 
         if (newBest)
         {

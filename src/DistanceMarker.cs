@@ -21,7 +21,7 @@ public class DistanceMarker : MonoBehaviour
 
     private void Awake()
     {
-        GameplayEvents.LeftRamp += HandleJetpackStarted;
+        GameplayEvents.LeftRamp += HandleLeftRamp;
         GameplayEvents.RestartedGame += HandleRestartedGame;
 
         m_rampPos = PreRampGenerationManager.Instance.GetRampPostion();
@@ -30,11 +30,11 @@ public class DistanceMarker : MonoBehaviour
 
     private void OnDestroy()
     {
-        GameplayEvents.LeftRamp -= HandleJetpackStarted;
+        GameplayEvents.LeftRamp -= HandleLeftRamp;
         GameplayEvents.RestartedGame -= HandleRestartedGame;
     }
 
-    private void HandleJetpackStarted()
+    private void HandleLeftRamp()
     {
         m_canShow = true;
         m_followPlayer = true;

@@ -732,7 +732,7 @@ public class PlayerCharacter : MonoBehaviour
 
         Transform ragdollTransform = m_ragdollPlayerRb.transform;
         MonoSingleton<DistanceManager>.Instance.SwapTarget(ragdollTransform);
-        m_camera.PlayedDied(ragdollTransform);
+        m_camera.PlayerDied(ragdollTransform);
     }
 
     public float GetBikeLength()

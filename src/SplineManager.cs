@@ -196,7 +196,7 @@ public class SplineManager : MonoSingleton<SplineManager>
         var iterators = new float[numRings];
 
         var newPosx = 0;
-        var newRingZ = Mathf.RoundToInt(s_maxSplineWidth - STEP_SIZE);
+        var maxRingX = Mathf.RoundToInt(s_maxSplineWidth - STEP_SIZE);
         // A single ring goes at t 0.6 on the centre line.
         if (numRings == 1)
         {
@@ -226,7 +226,7 @@ public class SplineManager : MonoSingleton<SplineManager>
             {
                 iterators[i] = prevIt - (distance / numRings);
                 var point = m_spline.GetPoint(iterators[i]);
-                newPosx = UnityEngine.Random.Range(-newRingZ, newRingZ + 1);
+                newPosx = UnityEngine.Random.Range(-maxRingX, maxRingX + 1);
                 // Both operands are ints, so the division truncates toward zero: 13 becomes 10 and
                 // -7 becomes -5, giving x values from -15 to 15 in steps of 5.
                 int biggestMult = Mathf.FloorToInt(newPosx / STEP_SIZE );
