@@ -119,7 +119,7 @@ public class ChestManager : MonoSingleton<ChestManager>
 
     public bool ChestActive()
     {
-        return (m_currentChest != null) ? true : false;
+        return m_currentChest != null;
     }
 
     public Chest.ChestType GetCurrentChestType()
@@ -154,8 +154,6 @@ public class ChestManager : MonoSingleton<ChestManager>
     private void OnGameOver()
     {
         DistanceMarker distanceMarker = DistanceManager.Instance.GetDistanceMarker();
-        int distance = distanceMarker.GetDistance();
-
         int score = distanceMarker.GetDistance();
         score += m_chestCoinReward;
 

@@ -76,10 +76,7 @@ public class DistanceManager : MonoSingleton<DistanceManager>
 
     public float GetBestDistance()
     {
-        float bestDistance = 0f;
-        bestDistance = PlayerPrefs.GetFloat(BucketGameplay.BEST_DISTANCE, 0f);
-
-        return bestDistance;
+        return PlayerPrefs.GetFloat(BucketGameplay.BEST_DISTANCE, 0f);
     }
 
     /// <summary>
@@ -88,7 +85,7 @@ public class DistanceManager : MonoSingleton<DistanceManager>
     /// </summary>
     float Round(float value, int digits)
     {
-        float mult = Mathf.Pow(10.0f, (float)digits);
+        float mult = Mathf.Pow(10.0f, digits);
 
         return Mathf.Round(value * mult) / mult;
     }

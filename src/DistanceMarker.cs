@@ -88,7 +88,7 @@ public class DistanceMarker : MonoBehaviour
         while (counter < duration)
         {
             counter += Time.deltaTime;
-            target.color = Color.Lerp(fromColor, toColor, counter / duration); ;
+            target.color = Color.Lerp(fromColor, toColor, counter / duration);
             yield return null;
         }
 

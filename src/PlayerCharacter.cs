@@ -411,10 +411,7 @@ public class PlayerCharacter : MonoBehaviour
 
     private float GetBoostSpeed(int boostLine)
     {
-        float boostSpeed = 0;
-        boostSpeed = m_playerSpeed + GetBoostAmount(boostLine);
-
-        return boostSpeed;
+        return m_playerSpeed + GetBoostAmount(boostLine);
     }
 
     private void SetYPosBeforeBoost()
@@ -629,7 +626,7 @@ public class PlayerCharacter : MonoBehaviour
 
     private Vector3 TryCalcFinalPos(Vector3 vel)
     {
-        Vector3 final = new Vector3(m_ragdollPlayerRb.transform.position.x, m_ragdollPlayerRb.transform.position.y, m_ragdollPlayerRb.transform.position.z) + vel;
+        Vector3 final = m_ragdollPlayerRb.transform.position + vel;
         final.z += 5.0f;
 
         return final;
@@ -669,7 +666,7 @@ public class PlayerCharacter : MonoBehaviour
 
             if (!m_hasRagdolled)
             {
-                GameObject impactParticle = Instantiate(m_impactParticle, transform.position, m_impactParticle.transform.rotation);
+                Instantiate(m_impactParticle, transform.position, m_impactParticle.transform.rotation);
                 PlayerRagdoll();
             }
 
@@ -737,8 +734,7 @@ public class PlayerCharacter : MonoBehaviour
 
     public float GetBikeLength()
     {
-        float val = m_bikeContainer.GetComponent<BoxCollider>().size.z;
-        return val;
+        return m_bikeContainer.GetComponent<BoxCollider>().size.z;
     }
 
     public void PlayerMissedBoost()

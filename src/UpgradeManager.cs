@@ -61,13 +61,9 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 
 	public bool CanAffordNextLevel(UpgradeType type)
 	{
-		bool canAfford = false;
-
 		int cost = GetCostForNextUpgrade(type);
 
-		canAfford = MonoSingleton<SimpleBank>.Instance.CanAfford(cost);
-
-		return canAfford;
+		return MonoSingleton<SimpleBank>.Instance.CanAfford(cost);
 	}
 
 	public void HandlePurchaseUpgrade(UpgradeType type, bool free = false)
@@ -91,15 +87,13 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 
 	public int GetCostForNextUpgrade(UpgradeType type)
 	{
-		float cost = 0;
 		int currentLevel = GetUpgradeLevel(type);
 		currentLevel++;
 		int initialCost = GetStartingCostForUpgrade(type);
 		float multiplier = GetMultiplierForUpgrade(type);
-		cost = initialCost + (currentLevel * multiplier);
+		float cost = initialCost + (currentLevel * multiplier);
 
-		int costToReturn = Mathf.RoundToInt(cost);
-		return costToReturn;
+		return Mathf.RoundToInt(cost);
 	}
 
 	int GetStartingCostForUpgrade(UpgradeType type)
@@ -185,8 +179,7 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 
 	public long GetTimeSinceSessionStartTime()
 	{
-		long sessionTime = TimeUtils.GetEpochTimeMills() - m_sessionStartTime;
-		return sessionTime;
+		return TimeUtils.GetEpochTimeMills() - m_sessionStartTime;
 	}
 
 	void WhileYouWhereAwayPopupCheck()
@@ -231,8 +224,7 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 
 	public float GetTimeBank()
 	{
-		float timebank = PlayerPrefs.GetFloat(BucketUpgrades.TIME_BANK, 0);
-		return timebank;
+		return PlayerPrefs.GetFloat(BucketUpgrades.TIME_BANK, 0);
 	}
 
 	public void CheckTimeBank()
@@ -255,9 +247,7 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 
 	public int GetOfflineEarningsToGive(long mins)
 	{
-		long moneyEarned = 0;
-
-		moneyEarned = mins * GetOfflineEarningsPerMinute();
+		long moneyEarned = mins * GetOfflineEarningsPerMinute();
 
 		return (int)moneyEarned;
 	}
@@ -310,9 +300,7 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 
 	public float GetBoostIncrease()
 	{
-		float val = MonoSingleton<BasicGameSettings>.Instance.m_intialBoostAmount;
-
-		return val;
+		return MonoSingleton<BasicGameSettings>.Instance.m_intialBoostAmount;
 	}
 
 	public float GetPlayerStartingPosZ()
@@ -333,15 +321,12 @@ public class UpgradeManager : MonoSingleton<UpgradeManager>
 	public float GetPlayerSpeed()
 	{
 
-		float speed = MonoSingleton<BasicGameSettings>.Instance.m_intialBikeSpeed + (GetUpgradeLevel(UpgradeType.SPEED) * GetPlayerSpeedMultiplier());
-		return speed;
+		return MonoSingleton<BasicGameSettings>.Instance.m_intialBikeSpeed + (GetUpgradeLevel(UpgradeType.SPEED) * GetPlayerSpeedMultiplier());
 	}
 
 	float GetPlayerSpeedMultiplier()
 	{
-		float multiplier = MonoSingleton<BasicGameSettings>.Instance.m_bikeSpeedMultiplier;
-
-		return multiplier;
+		return MonoSingleton<BasicGameSettings>.Instance.m_bikeSpeedMultiplier;
 	}
 
 	#endregion

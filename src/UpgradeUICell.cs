@@ -104,7 +104,7 @@ public class UpgradeUICell : MonoBehaviour
     private void SetButtonInteractable()
     {
         bool canAfford = CanAfford();
-        m_button.interactable = (canAfford);
+        m_button.interactable = canAfford;
     }
 
     public virtual void OnPress()
@@ -116,15 +116,12 @@ public class UpgradeUICell : MonoBehaviour
 
     protected bool CanAfford()
     {
-        return (MonoSingleton<UpgradeManager>.Instance.CanAffordNextLevel(m_upgradeType));
+        return MonoSingleton<UpgradeManager>.Instance.CanAffordNextLevel(m_upgradeType);
     }
 
     protected int GetLevel()
     {
-        int upgradeLevel = 0;
-        
-        upgradeLevel = (MonoSingleton<UpgradeManager>.Instance.GetUpgradeLevel(m_upgradeType) + 1);
-        return upgradeLevel;
+        return MonoSingleton<UpgradeManager>.Instance.GetUpgradeLevel(m_upgradeType) + 1;
     }
 
     private void TryShowFTUE()

@@ -8,7 +8,6 @@ public class UpgradeUICellRamp : UpgradeUICell
 {
     protected override bool IsMaxLevel()
     {
-        bool isMax = (GetLevel()) == MonoSingleton<UpgradeManager>.Instance.LevelMaxRamp();
-        return isMax;
+        return GetLevel() == MonoSingleton<UpgradeManager>.Instance.LevelMaxRamp();
     }
 }

@@ -8,7 +8,6 @@ public class UpgradeUICellSpeed : UpgradeUICell
 {
     protected override bool IsMaxLevel()
     {
-        bool isMax = GetLevel() == MonoSingleton<UpgradeManager>.Instance.LevelMaxSpeed();
-        return isMax;
+        return GetLevel() == MonoSingleton<UpgradeManager>.Instance.LevelMaxSpeed();
     }
 }
